@@ -15,20 +15,20 @@ namespace Plugin.Extension.LogEventSinks
         }
 
         /// <summary>
-        /// Maps Serilog levels onto the host log. Only Error and Information keep their own
-        /// severity; Verbose, Debug, Warning and Fatal are all written as warnings.
+        /// Maps Serilog levels onto the host log. Error and Fatal are written as errors, with their
+        /// exception, Information as information; Verbose, Debug and Warning are written as warnings.
         /// </summary>
         public void Emit(LogEvent logEvent)
         {
             // A null format provider renders with the current culture.
             var message = logEvent.RenderMessage(_formatProvider);
             // Checked before the plain Error branch so the exception is passed on and not dropped.
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
                 return;
             }
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(message);
                 return;
