@@ -66,9 +66,9 @@ namespace Plugin
             try
             {
                 Log.Warning("Start project:{ProjectName}, version:{ReleaseVersion}, env:{ReleaseType}",
-                    "iiko-ixtano",
-                    "0.5.16",
-                    "dev");
+                    Consts.ProjectName,
+                    Consts.ReleaseVersion,
+                    Consts.ReleaseType);
                 
                 var terminal = PluginContext.Operations.GetHostTerminal();
                 var restaurant = PluginContext.Operations.GetHostRestaurant();
@@ -118,10 +118,10 @@ namespace Plugin
             // Replaces the global Serilog logger; must run before any Log call in this plugin,
             // otherwise earlier messages go to the silent default logger.
             Log.Logger = new LoggerConfiguration()
-                .Enrich.WithProperty("ProjectName", "iiko-ixtano")
-                .Enrich.WithProperty("SourceName", "plugin")
-                .Enrich.WithProperty("ReleaseVersion", "0.5.16")
-                .Enrich.WithProperty("ReleaseType", "dev")
+                .Enrich.WithProperty("ProjectName", Consts.ProjectName)
+                .Enrich.WithProperty("SourceName", Consts.SourceName)
+                .Enrich.WithProperty("ReleaseVersion", Consts.ReleaseVersion)
+                .Enrich.WithProperty("ReleaseType", Consts.ReleaseType)
                 .WriteTo.Sentry(SentryConfiguration)
                 .WriteTo.IikoSink()
                 .CreateLogger();
@@ -135,16 +135,16 @@ namespace Plugin
             item.SendDefaultPii = true;
             item.StackTraceMode = StackTraceMode.Enhanced;
             item.MaxBreadcrumbs = 300;
-            item.Environment = "dev";
-            item.Release = "0.5.16";
+            item.Environment = Consts.ReleaseType;
+            item.Release = Consts.ReleaseVersion;
             item.MinimumBreadcrumbLevel = LogEventLevel.Information;
             // Warning and above become Sentry events, Information and above only breadcrumbs,
             // which is why the startup lines in ShowCashRegisterData are logged as warnings.
             item.MinimumEventLevel = LogEventLevel.Warning;
-            item.DefaultTags.Add("ProjectName", "iiko-ixtano");
-            item.DefaultTags.Add("SourceName", "plugin");
-            item.DefaultTags.Add("ReleaseVersion", "0.5.16");
-            item.DefaultTags.Add("ReleaseType", "dev");
+            item.DefaultTags.Add("ProjectName", Consts.ProjectName);
+            item.DefaultTags.Add("SourceName", Consts.SourceName);
+            item.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
+            item.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
             AddIikoTags(item);
         }
         
