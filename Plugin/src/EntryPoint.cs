@@ -129,8 +129,7 @@ namespace Plugin
 
         private static void SentryConfiguration(SentrySerilogOptions item)
         {
-            // The DSN value here is a placeholder in the shown code; do not rely on it. Events are
-            // sent to the address it names.
+            // A placeholder DSN: events are sent to the address it names.
             item.Dsn = "https://00000000000000000000000000000000@sentry.example/1";
             item.SendDefaultPii = true;
             item.StackTraceMode = StackTraceMode.Enhanced;
